@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class Bounce : MonoBehaviour 
+{
+	
+	public GameObject player;
+	public float height = 10;
+	
+	// Use this for initialization
+	void Start () 
+	{
+		float dist = Vector3.Distance(transform.position, player.transform.position);
+	}
+	
+	// Update is called once per frame
+	void Update () 
+	{
+		Vector3 sea = transform.position;
+		// Abs of sine keeps the height between 0 and height, so the object bounces and never goes
+		// below zero.
+		sea.y = Mathf.Abs(Mathf.Sin(Time.time)) * height;
+		transform.position = sea;
+	}
+}
