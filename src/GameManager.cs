@@ -469,10 +469,9 @@ public class GameManager : MonoBehaviour {
                         RaycastHit hit;
                         if (Physics.Raycast(ray, out hit))
                         {
-                            // Only direction matters since the astronaut normalizes m_end;
-                            // position is taken relative to the planet's rotation and the planet's
-                            // position is not subtracted.
-                            m_astronaut.GetComponent<Astronaut>().m_end = m_planet.transform.InverseTransformDirection(hit.point);
+                            // Only direction matters since the astronaut normalizes m_end; it is
+                            // taken from the planet's centre, relative to the planet's rotation.
+                            m_astronaut.GetComponent<Astronaut>().m_end = m_planet.transform.InverseTransformDirection(hit.point - m_planet.transform.position);
                         }
                     }
 
@@ -483,7 +482,7 @@ public class GameManager : MonoBehaviour {
                         RaycastHit hit;
                         if (Physics.Raycast(ray, out hit))
                         {
-                            m_astronaut.GetComponent<Astronaut>().m_end = m_planet.transform.InverseTransformDirection(hit.point);
+                            m_astronaut.GetComponent<Astronaut>().m_end = m_planet.transform.InverseTransformDirection(hit.point - m_planet.transform.position);
                         }
                     }
                    
