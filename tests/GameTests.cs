@@ -214,9 +214,8 @@ public class GameTests
     public void WalkingToAPieceCollectsIt()
     {
         Play(2);
-        GameObject piece = Active("Piece 0")[0];
-        Run(At("click", piece.transform.localPosition), "wait 0.5");
-        Assert.False(Engine.objects.Contains(piece));
+        Run(At("click", Active("Piece 0")[0].transform.localPosition), "wait 0.5");
+        Assert.Empty(Active("Piece 0"));
         Assert.Contains("sound: Main Camera plays once collect", m_output.ToString());
         Assert.Equal(GameManager.STATE.GamePlay, m_game.State);
         Assert.Equal(new[] { "found piece 0", "missing piece 1", "missing piece 2" }, GUI.drawn.Select(t => t.name));
