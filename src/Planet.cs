@@ -128,8 +128,14 @@ public class Planet : MonoBehaviour {
 	}
 
 	public void Generate() {
-		// Integer division maps 0–6 to 0, 7–13 to 1 and 14–19 to 2.
-		m_planetType = UnityEngine.Random.Range(0, 20) / 7;
+		// Each chance is a running total, so the preset with the lowest chance above the roll is picked.
+		float roll = UnityEngine.Random.value;
+		m_planetType = planetoids.Length - 1;
+		for (int p = 0; p < planetoids.Length; p++) {
+			if (roll < planetoids[p].chance && planetoids[p].chance < planetoids[m_planetType].chance) {
+				m_planetType = p;
+			}
+		}
 		this.settings = this.planetoids[m_planetType];
 		m_generationTime = Time.time;
 

@@ -145,7 +145,7 @@ public class GameTests
     [Fact]
     public void ThePlanetIsShapedAndPlantedByItsNoise()
     {
-        foreach ((int seed, int type) in new[] { (1, 0), (7, 1), (0, 2) })
+        foreach ((int seed, int type) in new[] { (1, 0), (0, 1), (9, 2), (8, 3) })
         {
             Begin(seed);
             Run("click 512 384", "wait 9.1");
@@ -213,7 +213,7 @@ public class GameTests
     [Fact]
     public void WalkingToAPieceCollectsIt()
     {
-        Play(2);
+        Play(9);
         Run(At("click", Active("Piece 0")[0].transform.localPosition), "wait 0.5");
         Assert.Empty(Active("Piece 0"));
         Assert.Contains("sound: Main Camera plays once collect", m_output.ToString());
@@ -252,7 +252,7 @@ public class GameTests
     [Fact]
     public void FindingAllPiecesTakesOffToTheNextPlanet()
     {
-        Play(25);
+        Play(42);
         Run(At("click", Active("Piece 0")[0].transform.localPosition), "wait 0.2");
         Assert.Equal(GameManager.STATE.TakingOff, m_game.State);
         Assert.True(m_game.m_tinyShipParticles.isPlaying);
