@@ -86,8 +86,8 @@ public class Planet : MonoBehaviour {
         this.planetoids[0].lacunarity = 2f;
 		this.planetoids[0].persistence = 0.5f;
         this.planetoids[0].offset = 0.25f;
-        this.planetoids[0].lowColour = new Color(((float)198 / 255), ((float)225 / 255), ((float)104 / 255));
-        this.planetoids[0].highColour = new Color(((float)20 / 255), ((float)99 / 255), ((float)037 / 255));
+        this.planetoids[0].lowColour = new Color(198f / 255, 225f / 255, 104f / 255);
+        this.planetoids[0].highColour = new Color(20f / 255, 99f / 255, 37f / 255);
         this.planetoids[2].frequency = 1f;
         this.planetoids[2].octaves = 4;
         this.planetoids[2].lacunarity = 4f;
@@ -145,11 +145,9 @@ public class Planet : MonoBehaviour {
 
 		Color[] colours = new Color[vertices.Length];
 
-		int i = 0;
-
 		Vector3 offset = new Vector3(m_generationTime, m_generationTime, m_generationTime);
 
-		for (; i < vertices.Length; i++) {
+		for (int i = 0; i < vertices.Length; i++) {
 			// Normalising discards the original radius, so the result depends only on direction.
 			Vector3 point = Vector3.Normalize(vertices[i]);
 
@@ -163,7 +161,7 @@ public class Planet : MonoBehaviour {
 			colours[i] = Color.Lerp(settings.lowColour, settings.highColour, 
 				noise * 0.5f + 0.5f);
 
-			vertices[i] = point * 1;
+			vertices[i] = point;
 		}
 
 		mesh.colors = colours;
