@@ -9,16 +9,15 @@ public class Bounce : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-		float dist = Vector3.Distance(transform.position, player.transform.position);
 	}
 	
 	// Update is called once per frame
 	void Update () 
 	{
-		Vector3 sea = transform.position;
+		Vector3 position = transform.position;
 		// Abs of sine keeps the height between 0 and height, so the object bounces and never goes
 		// below zero.
-		sea.y = Mathf.Abs(Mathf.Sin(Time.time)) * height;
-		transform.position = sea;
+		position.y = Mathf.Abs(Mathf.Sin(Time.time)) * height;
+		transform.position = position;
 	}
 }
