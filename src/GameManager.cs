@@ -183,8 +183,7 @@ public class GameManager : MonoBehaviour {
                     mp.found = true;
                     Destroy(mp.piece);
                     mp.piece = null;
-                    // MissingPiece is written back by index, which matters if it is a value type,
-                    // as the copy-and-assign pattern suggests.
+                    // MissingPiece is a struct, so the changed copy is written back by index.
                     m_missingPieces[i] = mp;
                     this.audio.PlayOneShot(m_collectSound);
                 }
@@ -396,7 +395,7 @@ public class GameManager : MonoBehaviour {
                 m_starFieldPlane.renderer.material.mainTextureOffset = new Vector2(0, Time.time * -0.5f);
                 // Raises the planet from y -3 to y 0 over 4 seconds, then holds, e.g. y -1.5 at 2
                 // seconds.
-                m_planet.transform.position = new Vector3(0, -3 + (Mathf.Min(m_stateTimer, 4.0f) / 4.0f) * (3.0f), -0.3f);
+                m_planet.transform.position = new Vector3(0, -3 + (Mathf.Min(m_stateTimer, 4.0f) / 4.0f) * 3.0f, -0.3f);
                 if (m_stateTimer > 4.0f)
                 {
                     m_stateTimer = 0;
@@ -454,11 +453,9 @@ public class GameManager : MonoBehaviour {
 
                     if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Moved)
                     {
-                        {
-                            Vector2 deltaPos = Input.GetTouch(0).deltaPosition;
-                            m_planet.transform.RotateAround(m_planet.transform.position, Vector3.up, -deltaPos.x * m_planetRotateSpeed);
-                            m_planet.transform.RotateAround(m_planet.transform.position, new Vector3(1, 0, 0), deltaPos.y * m_planetRotateSpeed);
-                        }
+                        Vector2 deltaPos = Input.GetTouch(0).deltaPosition;
+                        m_planet.transform.RotateAround(m_planet.transform.position, Vector3.up, -deltaPos.x * m_planetRotateSpeed);
+                        m_planet.transform.RotateAround(m_planet.transform.position, new Vector3(1, 0, 0), deltaPos.y * m_planetRotateSpeed);
                     }
 
                     // A release within about 3 pixels of the press (squared distance under 10)
