@@ -65,7 +65,7 @@ public static class Program
         game.m_menuPlane = Make("Menu Plane", new Vector3(0, 0, -3), null).AddComponent<MeshRenderer>();
         game.m_starFieldPlane = Make("Star Field Plane", new Vector3(0, 0, 20), null).AddComponent<MeshRenderer>();
         game.m_debugSphere = Make("Debug Sphere", new Vector3(3, 0, 5), null);
-        game.m_debugSphere.AddComponent<Bounce>().player = game.m_ship;
+        game.m_debugSphere.AddComponent<Bounce>();
 
         game.m_nowWhatTexture = new Texture("now what");
         game.m_dialogTextures = Textures("dialog", 3);
